@@ -1,0 +1,41 @@
+using System.ComponentModel;
+using System.Globalization;
+using System.Resources;
+using System.Runtime.CompilerServices;
+
+namespace SolidWorksAddIn.UI.Localization
+{
+    /// <summary>
+    /// One shared instance serves all localized bindings through its string indexer.
+    /// </summary>
+    public class TranslationSource : INotifyPropertyChanged
+    {
+        public static TranslationSource Instance { get; } = new TranslationSource();
+
+        private readonly ResourceManager _resManager = Properties.Resources.ResourceManager;
+
+        private CultureInfo _currentCulture;
+
+        public CultureInfo CurrentCulture
+        {
+            get => _currentCulture;
+            set
+            {
+                // Only stores the culture and raises no PropertyChanged.
+                if (_currentCulture != value)
+                {
+                    _currentCulture = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// With a null culture, ResourceManager uses the current UI culture. An unknown key yields
+        /// null.
+        /// </summary>
+        public string this[string key] =>
+            _resManager.GetString(key, _currentCulture);
+
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}
