@@ -1,4 +1,3 @@
-using Brivodex.AddIn.Business;
 using Brivodex.AddIn.Core.Framework.IO;
 
 namespace Brivodex.AddIn.Core

@@ -1,7 +1,6 @@
 using Humanizer;
 using Microsoft.Extensions.Logging;
 using Microsoft.IdentityModel.Tokens;
-using Brivodex.AddIn.Business;
 using Brivodex.AddIn.Core.Framework.Api;
 using Brivodex.AddIn.Core.Framework.Api.Dtos;
 using Brivodex.AddIn.Core.Framework.ErrorTracking;
@@ -13,7 +12,6 @@ using Brivodex.AddIn.Core.Model.Material;
 using Brivodex.AddIn.Core.Properties;
 using OneOf;
 using OneOf.Types;
-using Brivodex.Authentication.Service;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -173,7 +171,7 @@ namespace Brivodex.AddIn.Core.Service
                 analysis.AnalysisId = analysisDto.Id;
                 // A None state from the service leaves the local state at Running; only the id is
                 // kept.
-                if (analysisDto.State == AnalysisState.None)
+                if (analysisDto.State == ResultState.None)
                 {
                     return;
                 }

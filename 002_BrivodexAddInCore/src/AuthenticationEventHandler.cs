@@ -1,0 +1,6 @@
+using System.Threading.Tasks;
+
+namespace Brivodex.AddIn.Core
+{
+    public delegate Task AuthenticationEventHandler();
+}

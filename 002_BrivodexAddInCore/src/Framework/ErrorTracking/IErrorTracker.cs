@@ -1,0 +1,9 @@
+namespace Brivodex.AddIn.Core.Framework.ErrorTracking
+{
+    using System;
+
+    public interface IErrorTracker
+    {
+        void Track(Exception e);
+    }
+}
