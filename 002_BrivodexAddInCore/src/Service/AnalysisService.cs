@@ -106,6 +106,7 @@ namespace Brivodex.AddIn.Core.Service
                     var postAnalysisResult = _analysisApi.PostAnalysis(fs, Path.GetFileName(filepath), material, batchSize, analysisProfileId);
                     if (postAnalysisResult.IsT1)
                     {
+                        analysis.AnalysisState = AnalysisState.Finished;
                         return postAnalysisResult.AsT1;
                     }
 
