@@ -55,6 +55,12 @@ namespace SolidWorks.Interop.swconst
         swConvertStepFileToPartFile = 1
     }
 
+    public enum swInConfigurationOpts_e
+    {
+        swThisConfiguration = 1,
+        swAllConfiguration = 2
+    }
+
     public enum swInsertPart_e
     {
         swInsertPartImportSolids = 1

@@ -10,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using SolidWorksAddIn.Properties;
 using Brivodex.AddIn.Core.Framework.Util;
 using Brivodex.AddIn.Core.Framework.Logging;
-using OneOf.Monads;
 using OneOf.Types;
 using SolidWorks.Interop.swconst;
 using Brivodex.AddIn.Core.Model.Material;
@@ -271,13 +270,13 @@ namespace SolidWorksAddIn.Controller
             }
             // Also refreshes the view model's support flag as a side effect, since WPF calls this
             // often.
-            return _loginService.UserInfo.IsUserLoggedIn && IsDocumentAnalysisSupported() && ActiveAnalysis?.AnalysisState is not AnalysisState.Initializing;
+            return _loginService.UserInfo.IsUserLoggedIn && IsDocumentAnalysisSupported() && ActiveAnalysis?.AnalysisState is not AnalysisState.Running;
         }
 
         public string GetUserMessage()
         {
             //here you can know why you are not able to analyze
-            if (ActiveAnalysis?.AnalysisState == AnalysisState.Initializing
+            if (ActiveAnalysis?.AnalysisState == AnalysisState.Running
                 || ActiveAnalysis?.Optimization?.State == OptimizationResultState.Error)
             {
                 return string.Empty;

@@ -9,7 +9,6 @@ using Brivodex.AddIn.Core.Service;
 using Xarial.XCad.SolidWorks;
 using SolidWorksAddIn.UI.ViewModels;
 using Brivodex.AddIn.Core.Framework.Api.Dtos;
-using SolidWorksAddIn.UI.Presenter.AnalysisPage.Materials.AllMaterials;
 using Brivodex.AddIn.Core.Framework.Util;
 
 namespace SolidWorksAddIn.Controller
@@ -43,7 +42,7 @@ namespace SolidWorksAddIn.Controller
 
         private bool HasAnalysisResult()
         {
-            return ActiveAnalysis?.AnalysisState == AnalysisState.Success;
+            return ActiveAnalysis?.AnalysisState == AnalysisState.Finished;
         }
 
         public bool CanOptimize()

@@ -4,6 +4,8 @@ using System.Windows;
 
 namespace SolidWorksAddIn.UI
 {
+    using Application = System.Windows.Application;
+
     /// <summary>
     /// Provides helper methods for managing application-wide resources and styles.
     /// </summary>

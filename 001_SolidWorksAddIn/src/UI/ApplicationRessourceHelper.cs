@@ -4,6 +4,8 @@ using System.Windows;
 
 namespace SolidWorksAddIn.UI
 {
+    using Application = System.Windows.Application;
+
     /// <summary>
     /// Installs WPF application-level resources when the add-in runs inside a host that has no WPF
     /// Application of its own.

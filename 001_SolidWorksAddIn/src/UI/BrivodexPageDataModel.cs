@@ -8,7 +8,7 @@ using Xarial.XCad.SolidWorks.UI.PropertyPage;
 using SolidWorksAddIn.Framework.XCad;
 using SolidWorksAddIn.Properties;
 using SolidWorksAddIn.UI.Pages;
-using SolidWorksAddIn.UI.ViewModel;
+using SolidWorksAddIn.UI.ViewModels;
 
 namespace SolidWorksAddIn.UI
 {

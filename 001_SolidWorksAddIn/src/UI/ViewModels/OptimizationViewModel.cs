@@ -10,7 +10,6 @@ using Brivodex.AddIn.Core.Framework.IO;
 using Brivodex.AddIn.Core.Model;
 using Brivodex.AddIn.Core.Model.Analysis;
 using Brivodex.AddIn.Core.Service;
-using WpfAnimatedGif;
 using Core = Brivodex.AddIn.Core;
 using Suggestion = Brivodex.AddIn.Core.Model.Analysis.Suggestion;
 

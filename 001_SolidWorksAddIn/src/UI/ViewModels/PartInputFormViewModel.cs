@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Brivodex.AddIn.Core.Model;
 using Brivodex.AddIn.Core.Model.Analysis;
 using Brivodex.AddIn.Core.Model.AnalysisProfile;
-using Brivodex.AddIn.Core.Model.Input;
 using Brivodex.AddIn.Core.Model.Material;
 using Core = Brivodex.AddIn.Core;
 

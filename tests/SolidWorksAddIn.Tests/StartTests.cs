@@ -1,0 +1,35 @@
+using Brivodex.AddIn.Core.Model.Analysis;
+using SolidWorksAddIn.Controller;
+using Xunit;
+
+namespace SolidWorksAddIn.Tests;
+
+public class StartTests
+{
+    [Fact]
+    public void AddInRegistersItsCommandsAndFollowsTheDocuments()
+    {
+        using var host = new StartedAddIn();
+        var commands = host.AddIn.CommandManager.Groups.Single(g => g.CommandsType == typeof(SwAddin.Commands));
+        var contextMenu = host.AddIn.CommandManager.Groups.Single(g => g.CommandsType == typeof(SwAddin.ContextMenuCommands));
+        Assert.True(contextMenu.IsContextMenu);
+
+        Assert.False(commands.ResolveState(SwAddin.Commands.BrivodexAnalysis).Enabled);
+        Assert.True(commands.ResolveState(SwAddin.Commands.About).Enabled);
+        var doc = host.OpenPart("Bracket");
+        Assert.True(commands.ResolveState(SwAddin.Commands.BrivodexAnalysis).Enabled);
+
+        Assert.False(contextMenu.ResolveState(SwAddin.ContextMenuCommands.ComponentAnalysis).Enabled);
+        host.Login("alice@example.com");
+        Assert.True(contextMenu.ResolveState(SwAddin.ContextMenuCommands.ComponentAnalysis).Enabled);
+
+        var title = doc.GetTitle();
+        var context = host.ActiveContext;
+        host.Field<AnalysisController>("_analysisController").AnalyzeDocument().Wait();
+        Assert.Equal(AnalysisState.Finished, host.AddIn.AnalysisService.GetAnalysisState(title));
+
+        host.Sw.CloseDoc(title);
+        Assert.NotSame(context, host.ContextManager.GetContext(title));
+        Assert.Equal(AnalysisState.None, host.AddIn.AnalysisService.GetAnalysisState(title));
+    }
+}
