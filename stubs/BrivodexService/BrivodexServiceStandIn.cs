@@ -145,6 +145,13 @@ namespace BrivodexService
                 return analysis;
             }
 
+            // There is no optimization for laser cutting alone: once its analysis has been
+            // delivered, polling for the optimization fails.
+            if (polls > 2 && upload.ProfileId == "laser-only")
+            {
+                throw new InvalidOperationException("No optimization for laser cutting only");
+            }
+
             var hasAnalysis = user.Has("analysis");
             var issues = IssueNames.Select((name, i) => new
             {
