@@ -500,7 +500,7 @@ namespace SolidWorksAddIn.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Optimized Part.
+        ///   Looks up a localized string similar to Optimized Part {0}.
         /// </summary>
         public static string Optimization_SuggestionBodyName {
             get {
