@@ -1,6 +1,6 @@
 // Stand-in for the xCAD framework's UI parts (Xarial.XCad.UI, not served): command groups and
 // context menus that the host clicks and asks for their state, property pages and popup windows.
-// The host draws nothing: a page records the model it shows, a popup that it was shown.
+// The host draws nothing: a page records the model it shows, a popup only holds its window.
 using System;
 using System.Collections.Generic;
 using Xarial.XCad.UI.Commands.Structures;
@@ -10,7 +10,6 @@ namespace Xarial.XCad.UI
     public interface IXPopupWindow<TWindow>
     {
         TWindow Control { get; }
-        bool IsShown { get; }
         bool? ShowDialog();
     }
 }
@@ -88,13 +87,8 @@ namespace Xarial.XCad.SolidWorks.UI.PropertyPage
         }
 
         public TWindow Control { get; }
-        public bool IsShown { get; private set; }
 
-        public bool? ShowDialog()
-        {
-            IsShown = true;
-            return true;
-        }
+        public bool? ShowDialog() => true;
     }
 }
 

@@ -38,7 +38,6 @@ namespace SolidWorksAddIn.UI.ViewModels
             }
         }
 
-        public bool HasCostCalculation => CostCalculation != null;
         public bool DisplayObfuscatedCostCalculation => CostCalculation is ObfuscatedCostCalculation;
         public bool DisplayCostCalculation => CostCalculation is SuccessfulCostCalculation;
         public string TabHeader => Resources.CostCalculation_TabHeader;
@@ -77,7 +76,6 @@ namespace SolidWorksAddIn.UI.ViewModels
         public void OnCostCalculationChanged()
         {
             OnPropertyChanged(nameof(CostCalculation));
-            OnPropertyChanged(nameof(HasCostCalculation));
             OnPropertyChanged(nameof(DisplayObfuscatedCostCalculation));
             OnPropertyChanged(nameof(DisplayCostCalculation));
             OnPropertyChanged(nameof(TabSubHeader));
