@@ -67,7 +67,6 @@ namespace SolidWorksAddIn.UI.ViewModels
         public UserInfo UserInfo => _loginService.UserInfo;
         public bool IsLoggedIn => UserInfo.IsUserLoggedIn;
         public bool CanEditCredentials => !IsLoggedIn;
-        public bool HasMessage => !string.IsNullOrEmpty(Message);
         public string LoginButtonCaption => IsLoggedIn ? Resources.Login_LogoutButtonCaption : Resources.Login_LoginButtonCaption;
         public Uri RegistrationUri => _constantResourceService.UserRegistrationUri;
         public Uri ManufacturingProfileUri => _constantResourceService.ManufacturingProfileUri;
@@ -81,7 +80,6 @@ namespace SolidWorksAddIn.UI.ViewModels
             RaisePropertyChanged(nameof(IsLoggedIn));
             RaisePropertyChanged(nameof(CanEditCredentials));
             RaisePropertyChanged(nameof(LoginButtonCaption));
-            RaisePropertyChanged(nameof(HasMessage));
         }
 
         #region INotify Boilerplate
