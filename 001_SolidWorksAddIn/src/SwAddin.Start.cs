@@ -95,10 +95,11 @@ namespace SolidWorksAddIn
                 sw.FileNewNotify2 += OnFileNew;
                 sw.FileOpenPostNotify += OnFileOpened;
 
+                // The views' resources are loaded before the first step that can build a page: a
+                // saved login makes the open document's page. Without WPF the start ends here.
+                ApplicationResourceHelper.EnsureApplicationResources();
                 _loginService.TryAutoLogin();
 
-                // The WPF steps come last, so that without WPF only they fail.
-                ApplicationResourceHelper.EnsureApplicationResources();
                 if (_updater.UpdateInfo.HasNewerVersion)
                 {
                     RunOnUiThread(ShowUpdatePopup);

@@ -1,5 +1,9 @@
+using System.Collections;
+using System.Reflection;
+using System.Resources;
 using Brivodex.AddIn.Core.Model.Analysis;
 using SolidWorksAddIn.Controller;
+using SolidWorksAddIn.UI;
 using Xunit;
 
 namespace SolidWorksAddIn.Tests;
@@ -31,5 +35,20 @@ public class StartTests
         host.Sw.CloseDoc(title);
         Assert.NotSame(context, host.ContextManager.GetContext(title));
         Assert.Equal(AnalysisState.None, host.AddIn.AnalysisService.GetAnalysisState(title));
+    }
+
+    [Fact]
+    public void ViewResourcesAreCompiledWhereTheStartLoadsThem()
+    {
+        var paths = (List<string>)typeof(ApplicationResourceHelper)
+            .GetField("ApplicationLevelResourcePaths", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        using var reader = new ResourceReader(typeof(SwAddin).Assembly.GetManifestResourceStream("SolidWorksAddIn.g.resources")!);
+        var names = reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key).ToList();
+
+        Assert.NotEmpty(paths);
+        foreach (var path in paths)
+        {
+            Assert.Contains(path.Substring(path.IndexOf("component/") + "component/".Length).ToLowerInvariant().Replace(".xaml", ".baml"), names);
+        }
     }
 }
