@@ -15,6 +15,7 @@ namespace SolidWorksAddIn.Tests;
 /// The page's jobs on the stand-in SolidWorks and the stand-in service, reached from the objects
 /// the start created. The commands' Execute names WPF types, so what they call is called here.
 /// </summary>
+[Collection(StartedAddIn.Collection)]
 public class AnalysisJobTests : IDisposable
 {
     private readonly StartedAddIn _host = new();

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace SolidWorksAddIn.Tests;
 
+[Collection(StartedAddIn.Collection)]
 public class OptimizationJobTests : IDisposable
 {
     private readonly StartedAddIn _host = new();

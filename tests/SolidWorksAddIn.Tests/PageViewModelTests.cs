@@ -10,6 +10,7 @@ namespace SolidWorksAddIn.Tests;
 /// <summary>
 /// What the page of an opened part shows, derived from the login and the analysis.
 /// </summary>
+[Collection(StartedAddIn.Collection)]
 public class PageViewModelTests : IDisposable
 {
     private readonly StartedAddIn _host = new();

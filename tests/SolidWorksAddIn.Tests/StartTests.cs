@@ -8,6 +8,7 @@ using Xunit;
 
 namespace SolidWorksAddIn.Tests;
 
+[Collection(StartedAddIn.Collection)]
 public class StartTests
 {
     [Fact]
@@ -35,6 +36,22 @@ public class StartTests
         host.Sw.CloseDoc(title);
         Assert.NotSame(context, host.ContextManager.GetContext(title));
         Assert.Equal(AnalysisState.None, host.AddIn.AnalysisService.GetAnalysisState(title));
+    }
+
+    [Fact]
+    public void DefaultStartRegistersItsCommands()
+    {
+        var environment = Environment.GetEnvironmentVariable("DOTNET_ENVIRONMENT");
+        try
+        {
+            using var host = new StartedAddIn(environment: null);
+            Assert.Contains(host.AddIn.CommandManager.Groups, g => g.CommandsType == typeof(SwAddin.Commands));
+            Assert.Contains(host.AddIn.CommandManager.Groups, g => g.CommandsType == typeof(SwAddin.ContextMenuCommands) && g.IsContextMenu);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DOTNET_ENVIRONMENT", environment);
+        }
     }
 
     [Fact]

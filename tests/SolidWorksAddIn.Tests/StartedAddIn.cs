@@ -22,10 +22,16 @@ internal sealed class StartedAddIn : IDisposable
     /// </summary>
     private static readonly Lazy<BrivodexServiceStandIn> Service = new(() => new BrivodexServiceStandIn(5089));
 
-    public StartedAddIn()
+    /// <summary>
+    /// The start reads DOTNET_ENVIRONMENT process-wide, so the test classes that start the add-in
+    /// run one after the other.
+    /// </summary>
+    public const string Collection = "Started add-in";
+
+    public StartedAddIn(string? environment = "Local")
     {
         _ = Service.Value;
-        Environment.SetEnvironmentVariable("DOTNET_ENVIRONMENT", "Local");
+        Environment.SetEnvironmentVariable("DOTNET_ENVIRONMENT", environment);
         // The user has switched on 3D Interconnect.
         Sw.SetUserPreferenceToggle(691, true);
         AddIn.ConnectToSW(Sw, 0);
