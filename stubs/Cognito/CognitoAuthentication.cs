@@ -11,12 +11,7 @@ namespace Amazon.Extensions.CognitoAuthentication
     {
         public CognitoUserPool(string poolId, string clientId, AmazonCognitoIdentityProviderClient provider)
         {
-            PoolId = poolId;
-            ClientId = clientId;
         }
-
-        public string PoolId { get; }
-        public string ClientId { get; }
     }
 
     public class CognitoUser

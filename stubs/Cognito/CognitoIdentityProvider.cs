@@ -87,7 +87,6 @@ namespace Amazon.CognitoIdentityProvider
 
     public class AuthFlowType
     {
-        public static readonly AuthFlowType USER_SRP_AUTH = new AuthFlowType("USER_SRP_AUTH");
         public static readonly AuthFlowType REFRESH_TOKEN_AUTH = new AuthFlowType("REFRESH_TOKEN_AUTH");
 
         public AuthFlowType(string value)
@@ -110,7 +109,6 @@ namespace Amazon.CognitoIdentityProvider.Model
 
     public class AdminAddUserToGroupRequest
     {
-        public string UserPoolId { get; set; }
         public string Username { get; set; }
         public string GroupName { get; set; }
     }

@@ -248,7 +248,7 @@ namespace SolidWorks.Interop.sldworks
         public AssemblyDocument(SldWorks sw, string path, string[] lines) : base(path, Path.GetFileName(path), lines)
         {
             Components = lines.Select(l => l.Trim()).Where(l => l.Length > 0)
-                .Select(l => new ComponentImpl(this, sw.Load(Path.Combine(Path.GetDirectoryName(path)!, l))))
+                .Select(l => new ComponentImpl(sw.Load(Path.Combine(Path.GetDirectoryName(path)!, l))))
                 .ToList();
         }
 
@@ -420,22 +420,14 @@ namespace SolidWorks.Interop.sldworks
 
     internal class ComponentImpl : Component2
     {
-        private readonly AssemblyDocument _assembly;
         private readonly ModelDoc2 _model;
 
-        public ComponentImpl(AssemblyDocument assembly, ModelDoc2 model)
+        public ComponentImpl(ModelDoc2 model)
         {
-            _assembly = assembly;
             _model = model;
         }
 
         public object GetModelDoc() => _model;
-
-        public bool Select4(bool append, SelectData data, bool showPopup)
-        {
-            _assembly.Select(this, append, data?.Mark ?? 0);
-            return true;
-        }
     }
 
     internal class SelectDataImpl : SelectData

@@ -67,7 +67,6 @@ namespace SolidWorks.Interop.sldworks
     public interface IBody2
     {
         string Name { get; set; }
-        bool Visible { get; }
         object GetBodyBox();
         bool ApplyTransform(MathTransform transform);
         void HideBody(bool hide);
@@ -121,7 +120,6 @@ namespace SolidWorks.Interop.sldworks
     public interface Component2
     {
         object GetModelDoc();
-        bool Select4(bool append, SelectData data, bool showPopup);
     }
 
     public interface MathUtility

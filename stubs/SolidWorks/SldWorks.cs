@@ -21,7 +21,6 @@ namespace SolidWorks.Interop.sldworks
         public object ActiveDoc { get; private set; }
         public bool Visible { get; set; } = true;
         public List<string> Messages { get; } = new List<string>();
-        public string[] MaterialDatabases { get; set; } = new string[0];
 
         /// <summary>
         /// Opens a part or assembly file and makes it the active document, then raises the open
@@ -113,7 +112,7 @@ namespace SolidWorks.Interop.sldworks
 
         public object GetMathUtility() => new MathUtilityImpl();
 
-        public object GetMaterialDatabases() => MaterialDatabases;
+        public object GetMaterialDatabases() => new string[0];
 
         public string RevisionNumber() => "32.1.0";
 

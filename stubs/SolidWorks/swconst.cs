@@ -4,7 +4,6 @@ namespace SolidWorks.Interop.swconst
 {
     public enum swDocumentTypes_e
     {
-        swDocNONE = 0,
         swDocPART = 1,
         swDocASSEMBLY = 2
     }
@@ -57,8 +56,7 @@ namespace SolidWorks.Interop.swconst
 
     public enum swInConfigurationOpts_e
     {
-        swThisConfiguration = 1,
-        swAllConfiguration = 2
+        swThisConfiguration = 1
     }
 
     public enum swInsertPart_e

@@ -1,5 +1,6 @@
 // Stand-in for the xCAD framework's attributes and resource lookup (Xarial.XCad.Base.Attributes,
-// Xarial.XCad.Reflection, not served): titles and icons name a resource of a resources class.
+// Xarial.XCad.Reflection, not served): titles, icons and help links name a resource of a
+// resources class. The host shows none of them.
 using System;
 using System.Reflection;
 
@@ -10,10 +11,7 @@ namespace Xarial.XCad.Base.Attributes
     {
         public TitleAttribute(Type resType, string resName)
         {
-            Title = Reflection.ResourceHelper.GetResource<string>(resType, resName);
         }
-
-        public string Title { get; }
     }
 
     [AttributeUsage(AttributeTargets.All)]
@@ -21,12 +19,7 @@ namespace Xarial.XCad.Base.Attributes
     {
         public IconAttribute(Type resType, string resName)
         {
-            ResourceType = resType;
-            ResourceName = resName;
         }
-
-        public Type ResourceType { get; }
-        public string ResourceName { get; }
     }
 }
 

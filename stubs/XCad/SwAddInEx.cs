@@ -8,19 +8,12 @@ using Xarial.XCad.SolidWorks.UI.PropertyPage;
 using Xarial.XCad.UI;
 using Xarial.XCad.UI.PropertyPage;
 
-namespace Xarial.XCad
-{
-    public interface IXApplication
-    {
-        void ShowMessageBox(string msg);
-    }
-}
-
 namespace Xarial.XCad.SolidWorks
 {
-    public interface ISwApplication : IXApplication
+    public interface ISwApplication
     {
         ISldWorks Sw { get; }
+        void ShowMessageBox(string msg);
     }
 
     public abstract class SwAddInEx

@@ -1,6 +1,6 @@
 // Stand-in for the xCAD framework's UI parts (Xarial.XCad.UI, not served): command groups and
 // context menus that the host clicks and asks for their state, property pages and popup windows.
-// The host draws nothing: a page records the model it shows, a popup only holds its window.
+// The host draws nothing: a page shows nothing, a popup only holds its window.
 using System;
 using System.Collections.Generic;
 using Xarial.XCad.UI.Commands.Structures;
@@ -34,7 +34,6 @@ namespace Xarial.XCad.UI.PropertyPage
 {
     public interface IXPropertyPage<TDataModel>
     {
-        TDataModel Model { get; }
         void Show(TDataModel model);
     }
 }
@@ -46,10 +45,7 @@ namespace Xarial.XCad.UI.PropertyPage.Attributes
     {
         public CustomControlAttribute(Type controlType)
         {
-            ControlType = controlType;
         }
-
-        public Type ControlType { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -57,12 +53,7 @@ namespace Xarial.XCad.UI.PropertyPage.Attributes
     {
         public HelpAttribute(string helpLink, string whatsNewLink = "")
         {
-            HelpLink = helpLink;
-            WhatsNewLink = whatsNewLink;
         }
-
-        public string HelpLink { get; }
-        public string WhatsNewLink { get; }
     }
 }
 
@@ -74,9 +65,9 @@ namespace Xarial.XCad.SolidWorks.UI.PropertyPage
 
     internal class SwPropertyManagerPage<TDataModel> : Xarial.XCad.UI.PropertyPage.IXPropertyPage<TDataModel>
     {
-        public TDataModel Model { get; private set; }
-
-        public void Show(TDataModel model) => Model = model;
+        public void Show(TDataModel model)
+        {
+        }
     }
 
     internal class SwPopupWindow<TWindow> : Xarial.XCad.UI.IXPopupWindow<TWindow>

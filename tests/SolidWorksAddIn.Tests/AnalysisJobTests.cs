@@ -108,7 +108,7 @@ public class AnalysisJobTests : IDisposable
         Controller.AnalyzeDocument().Wait();
 
         Assert.True(ViewModel.PartInputViewModel.ExportCommand.CanExecute(null));
-        Assert.Equal(Path.ChangeExtension(doc.GetTitle(), ".stp") + "_export.json", ViewModel.Analysis.Export.FileName + "_export.json");
+        Assert.Equal(Path.ChangeExtension(doc.GetTitle(), ".stp"), ViewModel.Analysis.Export.FileName);
         Assert.StartsWith("{\"type\":\"sheet_metal\",\"issues\":", ViewModel.Analysis.Export.Content);
     }
 
