@@ -148,11 +148,11 @@ namespace Brivodex.AddIn.Core
         /// </summary>
         private async Task<OneOf<Success, Error>> AnalyzeWithRetry(Func<Task<OneOf<Success, SecurityTokenExpiredException, Error>>> analyzeFile)
         {
-            return (await analyzeFile())
-                .Match<OneOf<Success, Error>>(
-                    success => success,
-                    securityTokenExpired => RetryAnalysis(securityTokenExpired, analyzeFile).Result,
-                    error => error
+            return await (await analyzeFile())
+                .Match<Task<OneOf<Success, Error>>>(
+                    success => Task.FromResult<OneOf<Success, Error>>(success),
+                    securityTokenExpired => RetryAnalysis(securityTokenExpired, analyzeFile),
+                    error => Task.FromResult<OneOf<Success, Error>>(error)
                 );
         }
 

@@ -91,6 +91,9 @@ public class LoginTests
         Assert.False(_loginService.UserInfo.IsUserLoggedIn);
         Assert.Null(_httpService.DefaultAuthorizationHeader);
         Assert.Equal("", _credentials.GetCredential().UserName);
+        // A token refresh after the logout does not sign the user in again.
+        Assert.False(_loginService.TryRefreshToken());
+        Assert.Null(_httpService.DefaultAuthorizationHeader);
 
         _credentials.SaveCredential("alice@example.com", Secure("alice-password"));
         _loginService.TryAutoLogin();

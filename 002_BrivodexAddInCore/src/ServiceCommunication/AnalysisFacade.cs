@@ -95,10 +95,11 @@ namespace Brivodex.AddIn.Core.ServiceCommunication
             {
                 using FileStream fs = File.OpenRead(filepath);
                 // If posting fails, its second case is returned to the caller unchanged and
-                // polling is skipped.
+                // polling is skipped; as on an expired poll, the state ends Finished.
                 var postResult = _analysisApi.PostAnalysis(fs, Path.GetFileName(filepath), material, batchSize);
                 if (postResult.IsT1)
                 {
+                    AnalysisState = UploadState.Finished;
                     return postResult.AsT1;
                 }
 
@@ -165,6 +166,7 @@ namespace Brivodex.AddIn.Core.ServiceCommunication
                 var postResult = _analysisApi.PostOptimization(partId);
                 if (postResult.IsT1)
                 {
+                    AnalysisState = UploadState.Finished;
                     return postResult.AsT1;
                 }
 
@@ -245,7 +247,7 @@ namespace Brivodex.AddIn.Core.ServiceCommunication
         }
 
         /// <summary>
-        /// A Broken result returns early, leaving the state unchanged and no feedback built. Any
+        /// A Broken result ends in Error with the not-analyzable message and no feedback built. Any
         /// exception is caught here, so a failed download sets Error while AnalyzeFile still
         /// returns Success.
         /// </summary>
@@ -255,6 +257,8 @@ namespace Brivodex.AddIn.Core.ServiceCommunication
             {
                 if (dto.State == ResultState.Broken)
                 {
+                    AnalysisState = UploadState.Error;
+                    ErrorMessage = Resources.Analysis_PartNotAnalyzable;
                     return;
                 }
 

@@ -73,12 +73,13 @@ namespace Brivodex.AddIn.Core.Services
         {
             UserInfo = new UserInfo();
             _httpService.DefaultAuthorizationHeader = null;
+            _user = null;
         }
 
         public bool RefreshToken()
         {
-            // Refreshing needs the user from a prior login attempt; without one it reports
-            // failure.
+            // Refreshing needs the user from a login attempt since the last logout; without one it
+            // reports failure.
             if (_user == null)
                 return false;
 
@@ -165,6 +166,14 @@ namespace Brivodex.AddIn.Core.Services
             catch (System.Exception e) when (e.InnerException is System.Net.WebException)
             {
                 _errorMessage = string.Format(Resources.Login_RequestError, $"{System.Environment.NewLine}{Resources.Login_ConnectionError}");
+
+                CoreLogger.Log.Error($"{_errorMessage}{System.Environment.NewLine}{e.GetAllExceptionMessages()}", MessageId.LoginError);
+
+                idToken = null;
+            }
+            catch (AmazonServiceException e)
+            {
+                _errorMessage = string.Format(Resources.Login_RequestError, $"{System.Environment.NewLine}{Resources.Login_ServerError}");
 
                 CoreLogger.Log.Error($"{_errorMessage}{System.Environment.NewLine}{e.GetAllExceptionMessages()}", MessageId.LoginError);
 

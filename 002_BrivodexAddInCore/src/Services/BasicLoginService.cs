@@ -35,7 +35,7 @@ namespace Brivodex.AddIn.Core.Services
             _httpService.DefaultAuthorizationHeader = new AuthenticationHeaderValue(
                 "Basic",
                 Convert.ToBase64String(
-                    Encoding.ASCII.GetBytes($"{username}:{password.ToUnsecureString()}"))
+                    Encoding.UTF8.GetBytes($"{username}:{password.ToUnsecureString()}"))
             );
 
             bool loginSuccessful;

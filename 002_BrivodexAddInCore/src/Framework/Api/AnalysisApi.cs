@@ -69,13 +69,13 @@ namespace Brivodex.AddIn.Core.Framework.Api
             r.IsT0 && r.AsT0.analysisDto.State == ResultState.Pending;
 
         /// <summary>
-        /// Maps a parsed result to TimedOutAnalysis when its state is still Pending, otherwise
-        /// passes it through unchanged.
+        /// Maps a parsed result to TimedOutAnalysis when its optimization status is still Pending,
+        /// otherwise passes it through unchanged.
         /// </summary>
         private static OneOf<AnalysisDtoWithRaw, SecurityTokenExpiredException, TimedOutAnalysis, JsonConversionFailed> TimedOutOrSuccessfulAnalysis(
             AnalysisDtoWithRaw validAnalysisResult)
         {
-            return validAnalysisResult.analysisDto.State == ResultState.Pending
+            return validAnalysisResult.analysisDto.Result.OptimizationResult.Status == OptimizationResultState.Pending
                 ? new TimedOutAnalysis(validAnalysisResult.analysisDto)
                 : validAnalysisResult;
         }

@@ -44,7 +44,7 @@ namespace Brivodex.AddIn.Core.Framework.Auth
 
         /// <summary>
         /// Replaced on every GetIdToken call before the request is sent, whether or not the sign-in
-        /// succeeds.
+        /// succeeds, and cleared on logout.
         /// </summary>
         private CognitoUser _user;
         /// <summary>
@@ -127,17 +127,19 @@ namespace Brivodex.AddIn.Core.Framework.Auth
         }
 
         /// <summary>
-        /// Resets only local state and the shared header. No sign-out request is sent to Cognito.
+        /// Resets only local state, the shared header and the user a refresh would sign in again. No
+        /// sign-out request is sent to Cognito.
         /// </summary>
         public void Logout()
         {
             UserInfo = new UserInfo();
             _httpService.DefaultAuthorizationHeader = null;
+            _user = null;
         }
 
         /// <summary>
-        /// Returns false only when no sign-in was ever attempted. A rejected refresh throws from
-        /// .Result instead of returning false.
+        /// Returns false only when no sign-in was attempted since the last logout. A rejected refresh
+        /// throws from .Result instead of returning false.
         /// </summary>
         public bool RefreshToken()
         {

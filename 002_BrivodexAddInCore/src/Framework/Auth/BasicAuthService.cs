@@ -46,7 +46,7 @@ namespace Brivodex.AddIn.Core.Framework.Auth
             // The header is set first because the probe request uses the service's default header.
             _httpService.DefaultAuthorizationHeader = new AuthenticationHeaderValue(
                 "Basic",
-                Convert.ToBase64String(Encoding.ASCII.GetBytes($"{username}:{password.ToUnsecureString()}")));
+                Convert.ToBase64String(Encoding.UTF8.GetBytes($"{username}:{password.ToUnsecureString()}")));
 
             try
             {

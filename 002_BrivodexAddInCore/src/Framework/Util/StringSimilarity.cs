@@ -14,6 +14,12 @@ namespace Brivodex.AddIn.Core.Framework.Util
 
         public float GetSimilarity(string first, string second)
         {
+            // Two empty strings are equal; both ratios below would divide zero by zero.
+            if (first.Length == 0 && second.Length == 0)
+            {
+                return 1;
+            }
+
             var substringSimilarity = 0f;
             if (first.Contains(second) || second.Contains(first))
             {

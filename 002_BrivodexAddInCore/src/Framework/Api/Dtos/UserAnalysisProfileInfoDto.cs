@@ -14,10 +14,9 @@ namespace Brivodex.AddIn.Core.Framework.Api.Dtos
     {
         public static UserAnalysisProfileInfo ToModel(this UserAnalysisProfileInfoDto dto)
         {
-            // A null profile list cannot reach this point, because JsonRequired rejects it during
-            // deserialization.
+            // JsonRequired only demands the key, so an explicit null list counts as no profiles.
             return new UserAnalysisProfileInfo(dto.UserId,
-                dto.Profiles.Select(infoDto => infoDto.ToModel()).ToList());
+                (dto.Profiles ?? new List<AnalysisProfileInfoDto>()).Select(infoDto => infoDto.ToModel()).ToList());
         }
     }
 }
