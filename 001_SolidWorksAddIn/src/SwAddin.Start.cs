@@ -122,6 +122,7 @@ namespace SolidWorksAddIn
             }
 
             _contextManager?.ClearContexts();
+            (_updater as IDisposable)?.Dispose();
             _logger?.LogInformation(string.Format(ConstantResources.LogMessage_ShutdownInfo, Process.GetCurrentProcess().Id));
         }
 

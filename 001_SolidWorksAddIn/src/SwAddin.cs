@@ -399,6 +399,12 @@ namespace SolidWorksAddIn
                         }
 
                         var model = (ModelDoc2) component.GetModelDoc();
+                        // A lightweight or suppressed component has no model to analyse.
+                        if (model == null)
+                        {
+                            continue;
+                        }
+
                         int error = 0;
                         // ActivateDoc2 reports failure through the error out-parameter rather than
                         // by throwing. Only a positive value skips the analysis of this component.

@@ -24,7 +24,6 @@ namespace SolidWorks.Interop.sldworks
         object GetImportFileData(string fileName);
         ModelDoc2 LoadFile4(string fileName, string argString, object importData, ref int errors);
         void CloseDoc(string name);
-        object GetExportFileData(int fileType);
         object GetMathUtility();
         object GetMaterialDatabases();
         string RevisionNumber();

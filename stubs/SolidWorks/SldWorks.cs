@@ -108,8 +108,6 @@ namespace SolidWorks.Interop.sldworks
             doc.Close();
         }
 
-        public object GetExportFileData(int fileType) => new object();
-
         public object GetMathUtility() => new MathUtilityImpl();
 
         public object GetMaterialDatabases() => new string[0];

@@ -75,6 +75,23 @@ public class AnalysisJobTests : IDisposable
     }
 
     [Fact]
+    public void AnalysisResultReachesTheAnalyzedPartWhenTheUserSwitchesParts()
+    {
+        _host.OpenPart("Bracket");
+        _host.Login("alice@example.com");
+        var analyzed = ViewModel;
+
+        var analyzing = Controller.AnalyzeDocument();
+        _host.OpenPart("Gusset");
+        var other = ViewModel;
+        analyzing.Wait();
+
+        Assert.Null(other.Analysis);
+        Assert.False(analyzed.IsLoading);
+        Assert.Equal(AnalysisState.Finished, analyzed.Analysis.AnalysisState);
+    }
+
+    [Fact]
     public void AnalysisIsRefusedWithItsReason()
     {
         _host.OpenPart("Bracket");
@@ -92,7 +109,9 @@ public class AnalysisJobTests : IDisposable
         Assert.Equal(string.Format(Resources.Analysis_FileSizeNotSupportedMessage, 5, Path.ChangeExtension(large.GetTitle(), ".stp")), Controller.GetUserMessage());
         Assert.Equal(AnalysisState.None, _host.AddIn.AnalysisService.GetAnalysisState(large.GetTitle()));
 
+        // The size refusal holds for the large part alone.
         var part = _host.OpenPart("Bracket");
+        Assert.True(Controller.CanAnalyze());
         var assembly = Path.ChangeExtension(part.GetPathName(), ".sldasm");
         File.WriteAllText(assembly, Path.GetFileName(part.GetPathName()));
         _host.Sw.Open(assembly);

@@ -36,4 +36,16 @@ public class OptimizationJobTests : IDisposable
         var colors = new SolidworksColorProvider(new AppSettingsAccessor("local").GetAppSettings(), new ListLogger());
         Assert.Equal(colors.GetSolidWorksColor(FeatureColor.OptimizationSuggestion), (double[])suggestion.GetMaterialPropertyValues2(1, null));
     }
+
+    [Fact]
+    public void OptimizeWithoutSuggestionsLeavesThePageIdle()
+    {
+        _host.OpenPart("Bracket");
+        _host.Login("alice@example.com");
+        _host.Field<AnalysisController>("_analysisController").AnalyzeDocument().Wait();
+
+        Optimization.OptimizePart();
+
+        Assert.False(_host.ActiveContext.GetAnalysisViewModel().OptimizationViewModel.IsOptimizing);
+    }
 }

@@ -2,6 +2,7 @@ using Brivodex.AddIn.Core;
 using Brivodex.AddIn.Core.Framework.Api.Dtos;
 using Brivodex.AddIn.Core.Model.Analysis;
 using SolidWorksAddIn.Properties;
+using SolidWorksAddIn.UI.Localization;
 using SolidWorksAddIn.UI.ViewModels;
 using Xunit;
 
@@ -51,6 +52,8 @@ public class PageViewModelTests : IDisposable
         analysis.Optimization.State = OptimizationResultState.Success;
         analysis.Optimization.Suggestions.Add(new Suggestion { Title = "Suggestion 1" });
         var optimization = AnalysisViewModel.OptimizationViewModel;
+        var raised = new List<string>();
+        ((System.ComponentModel.INotifyPropertyChanged)optimization).PropertyChanged += (_, e) => raised.Add(e.PropertyName);
 
         _host.Login("alice@example.com");
         AnalysisViewModel.UpdateAnalysis(analysis);
@@ -58,14 +61,34 @@ public class PageViewModelTests : IDisposable
         Assert.Equal(_texts.OptimizationUpgradeHint, optimization.OptimizationExplanation);
         Assert.False(optimization.ShowOptimizationButton);
 
+        raised.Clear();
         _host.ClickLoginButton();
         _host.Login("erin@example.com", "optimization");
+        Assert.Contains(nameof(optimization.HasError), raised);
+        Assert.Contains(nameof(optimization.OptimizationSubTitleColor), raised);
         Assert.Equal(_texts.OptimizationPotentialText, optimization.OptimizationSubTitle);
         Assert.Equal(_texts.OptimizationPotentialExplanation, optimization.OptimizationExplanation);
         Assert.True(optimization.ShowOptimizationButton);
 
         analysis.Optimization.OptimizationIsLoaded = true;
         Assert.False(optimization.ShowOptimizationButton);
+    }
+
+    [Fact]
+    public void ChangingTheLanguageRefreshesTheLocalizedTexts()
+    {
+        var texts = TranslationSource.Instance;
+        var refreshed = false;
+        texts.PropertyChanged += (_, _) => refreshed = true;
+        try
+        {
+            texts.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            Assert.True(refreshed);
+        }
+        finally
+        {
+            texts.CurrentCulture = null;
+        }
     }
 
     [Fact]

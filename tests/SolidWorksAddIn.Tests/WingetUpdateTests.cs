@@ -73,6 +73,18 @@ public class WingetUpdateTests : IDisposable
     }
 
     [Fact]
+    public void UpdateOnCloseInstallsWhenTheAddInShutsDown()
+    {
+        var updater = StartUpdater("1.0.0", "1.1.0");
+
+        new UpdateViewModel(updater, null, new LoggingTracker(_logger), _logger, new ConstantResourceService()).UpdateOnClose();
+        Assert.Contains("installed=1.0.0", File.ReadAllLines(_catalog));
+
+        updater.Dispose();
+        Assert.Contains("installed=1.1.0", File.ReadAllLines(_catalog));
+    }
+
+    [Fact]
     public void AboutAndUpdateViewModelsShowTheVersionsAndLinks()
     {
         var updater = StartUpdater("1.0.0", "1.1.0");

@@ -37,6 +37,10 @@ namespace SolidWorksAddIn.Controller
     public class AnalysisController
     {
         private bool _isDocumentSizeSupported = true;
+        /// <summary>
+        /// The document whose temp file the size flag was taken from.
+        /// </summary>
+        private string _sizeCheckedDocId = string.Empty;
         private string _analysisNotSupportedReason = string.Empty;
 
         private const uint MAX_FILESIZE_MB = 5;
@@ -45,8 +49,8 @@ namespace SolidWorksAddIn.Controller
         /// </summary>
         private const uint MAX_FILESIZE_BYTES = MAX_FILESIZE_MB * 1024 * 1024;
         /// <summary>
-        /// Stored as a model id when no body was loaded because the analyzed document is not a
-        /// single part.
+        /// Stored as a model id when no body was loaded, because the analyzed document is not a
+        /// single part or the import failed.
         /// </summary>
         private const int INVALID_ID = -1;
         private const int CONSIDER_3D_INTERCONNECT_TOGGLE = 691;
@@ -146,57 +150,64 @@ namespace SolidWorksAddIn.Controller
                 return;
             }
 
-            await RunAnalysisAndUpdateViewModel(tempFilePath);
+            // The analyzed document's view model and id are kept, as the user may switch documents
+            // while the service works.
+            var docId = _swService.ActiveDocId;
+            await RunAnalysisAndUpdateViewModel(tempFilePath, analysisViewModel, docId);
             // Optimization runs after analysis even when the analysis returned an error.
-            await RunOptimizationAndUpdateViewModel();
+            await RunOptimizationAndUpdateViewModel(analysisViewModel, docId);
         }
 
-        private async Task RunAnalysisAndUpdateViewModel(string tempFilePath)
+        private async Task RunAnalysisAndUpdateViewModel(string tempFilePath, IAnalysisViewModel analysisViewModel, string docId)
         {
-            var brivodexMaterial = _materialService.GetCurrentMaterial(ActiveAnalysisViewModel.PartInputViewModel.SelectedMaterial.Key, _swService.ActiveDoc.AsPartDoc());
+            try
+            {
+                var brivodexMaterial = _materialService.GetCurrentMaterial(analysisViewModel.PartInputViewModel.SelectedMaterial.Key, _swService.ActiveDoc.AsPartDoc());
 
-            // Throws if the material has no entry in the translation table.
-            ActiveAnalysisViewModel.PartInputViewModel.MappedMaterial = BrivodexMaterial.AllMaterialsTranslated[brivodexMaterial];
+                // Throws if the material has no entry in the translation table.
+                analysisViewModel.PartInputViewModel.MappedMaterial = BrivodexMaterial.AllMaterialsTranslated[brivodexMaterial];
 
-            var analysisResultOrError = await _analysisService.AnalyzeFileWithRetry(tempFilePath, brivodexMaterial, ActiveAnalysisViewModel.PartInputViewModel.BatchSize, _swService.ActiveDocId, ActiveAnalysisViewModel.PartInputViewModel.SelectedAnalysisProfileInfo.ProfileId);
+                var analysisResultOrError = await _analysisService.AnalyzeFileWithRetry(tempFilePath, brivodexMaterial, analysisViewModel.PartInputViewModel.BatchSize, docId, analysisViewModel.PartInputViewModel.SelectedAnalysisProfileInfo.ProfileId);
 
-            analysisResultOrError.Switch(
-                successfulAnalysis =>
-                {
-                    ActiveAnalysisViewModel?.UpdateAnalysis(successfulAnalysis);
-                    // The original document is activated before loading advice and issue bodies,
-                    // which are added to that document.
-                    ActivateOriginalDoc(successfulAnalysis);
-                    LoadDesignAdviceModels(successfulAnalysis);
-                    LoadIssueModels(successfulAnalysis);
-                },
-                _ =>
-                {
-                });
-
-            // Reached on both success and error, so loading always ends; the view model is looked
-            // up again and may belong to a different document by now.
-            ActiveAnalysisViewModel.IsLoading = false;
-            ActiveAnalysisViewModel.OnAnalysisStateChanged();
+                analysisResultOrError.Switch(
+                    successfulAnalysis =>
+                    {
+                        analysisViewModel.UpdateAnalysis(successfulAnalysis);
+                        // The original document is activated before loading advice and issue
+                        // bodies, which are added to that document.
+                        ActivateOriginalDoc(successfulAnalysis);
+                        LoadDesignAdviceModels(successfulAnalysis);
+                        LoadIssueModels(successfulAnalysis);
+                    },
+                    _ =>
+                    {
+                    });
+            }
+            finally
+            {
+                // Reached on success, error and exception alike, so loading always ends.
+                analysisViewModel.IsLoading = false;
+                analysisViewModel.OnAnalysisStateChanged();
+            }
         }
 
-        private async Task RunOptimizationAndUpdateViewModel()
+        private async Task RunOptimizationAndUpdateViewModel(IAnalysisViewModel analysisViewModel, string docId)
         {
-            ActiveAnalysisViewModel.OptimizationViewModel.IsOptimizing = true;
+            analysisViewModel.OptimizationViewModel.IsOptimizing = true;
 
-            var optimizationOrError = await _analysisService.OptimizePartWithRetry(_swService.ActiveDocId);
+            var optimizationOrError = await _analysisService.OptimizePartWithRetry(docId);
 
             optimizationOrError.Switch(
                 analysis =>
                 {
-                    ActiveAnalysisViewModel?.UpdateAnalysis(analysis);
+                    analysisViewModel.UpdateAnalysis(analysis);
                 },
                 _ =>
                 {
                 });
 
-            ActiveAnalysisViewModel.OptimizationViewModel.IsOptimizing = false;
-            ActiveAnalysisViewModel.OnAnalysisStateChanged();
+            analysisViewModel.OptimizationViewModel.IsOptimizing = false;
+            analysisViewModel.OnAnalysisStateChanged();
         }
 
         private void ActivateOriginalDoc(Analysis result)
@@ -221,7 +232,7 @@ namespace SolidWorksAddIn.Controller
             {
                 var warning = result.Feasibility.Warnings[tempfile.Index];
                 warning.ModelId = isOriginalPart
-                    ? _modelLoader.LoadIssueModel(tempfile.Path, documentOfAnalyzedModel).GetID()
+                    ? _modelLoader.LoadIssueModel(tempfile.Path, documentOfAnalyzedModel)?.GetID() ?? INVALID_ID
                     : INVALID_ID;
                 // Each load subscribes again, so a warning object reused across runs would get
                 // repeated handlers.
@@ -248,7 +259,7 @@ namespace SolidWorksAddIn.Controller
             {
                 var feasibility = result.Feasibility;
                 feasibility.DesignAdviceModelId = isOriginalPart
-                    ? _modelLoader.LoadDesignAdviceModel(result.RepairedFileLocalPath, documentOfAnalyzedModel).GetID()
+                    ? _modelLoader.LoadDesignAdviceModel(result.RepairedFileLocalPath, documentOfAnalyzedModel)?.GetID() ?? INVALID_ID
                     : INVALID_ID;
                 feasibility.PropertyChanged += OnFeasibilityPropertyChanged;
             }
@@ -334,8 +345,8 @@ namespace SolidWorksAddIn.Controller
                 _analysisNotSupportedReason = Resources.Analysis_MultibodyPartAnalysisNotSupported;
             }
 
-            // The size flag comes from the last temp file checked, not from the current document.
-            return _isDocumentSizeSupported && documentsAllBodies.Count == 1;
+            // The size flag comes from the last temp file checked and holds only for its document.
+            return (_isDocumentSizeSupported || _sizeCheckedDocId != _swService.ActiveDocId) && documentsAllBodies.Count == 1;
         }
 
         private bool Is3DInterconnectEnabled()
@@ -346,6 +357,7 @@ namespace SolidWorksAddIn.Controller
 
         private bool IsDocumentSizeSupported(string docPath)
         {
+            _sizeCheckedDocId = _swService.ActiveDocId;
             if (!File.Exists(docPath))
             {
                 // A missing file counts as supported; only an existing file at or over the limit

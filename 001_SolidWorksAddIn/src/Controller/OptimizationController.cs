@@ -58,9 +58,6 @@ namespace SolidWorksAddIn.Controller
                 return;
             }
 
-            // The flag is set before the part checks, and the early returns below leave it set.
-            analysisViewModel.OptimizationViewModel.IsOptimizing = true;
-
             if (!_modelDocUtils.IsSinglePart(_swService.ActiveDoc))
             {
                 return;
@@ -79,6 +76,9 @@ namespace SolidWorksAddIn.Controller
             {
                 return;
             }
+            // The flag is set only once there are bodies to load, so the early returns above
+            // leave the page idle.
+            analysisViewModel.OptimizationViewModel.IsOptimizing = true;
             LoadOptimizedModels(tempfiles, analysis);
             analysisViewModel.OptimizationViewModel.IsOptimizing = false;
             // Marked loaded only after every suggestion body has been added.
@@ -100,7 +100,8 @@ namespace SolidWorksAddIn.Controller
                 {
                     var suggestionFeature = _modelLoader.LoadOptimizedModel(item.Path, _swService.ActiveDoc, item.Index);
 
-                    suggestion.ModelId = suggestionFeature.GetID();
+                    // A failed import loads no body: -1 is the suggestion's no-model id.
+                    suggestion.ModelId = suggestionFeature?.GetID() ?? -1;
                     // Toggling a suggestion's IsVisible shows or hides its body by stored model
                     // id.
                     suggestion.PropertyChanged += OnSuggestionPropertyChanged;

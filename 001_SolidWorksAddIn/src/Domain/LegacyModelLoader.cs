@@ -55,11 +55,11 @@ namespace SolidWorksAddIn.Domain
             // An empty name keeps the imported feature's own name.
             string featureName = newFeatureName.IsNullOrEmpty() ? feature.Name : newFeatureName;
 
-            // A mesh import produces a folder feature; the MeshFeatureContainer is renamed and
-            // organized in its place. Single throws unless the part holds exactly one.
+            // A mesh import produces a folder feature; its MeshFeatureContainer, the last one in
+            // the tree, is renamed and organized in its place.
             if (feature.GetTypeName2() == "MeshBodyFeatureFolder")
             {
-                feature = targetDoc.GetFeaturesByTypeName("MeshFeatureContainer").Single();
+                feature = targetDoc.GetFeaturesByTypeName("MeshFeatureContainer").Last();
             }
             // The body is looked up by the formatted feature name before the feature is renamed,
             // because renaming changes the name the lookup depends on.
@@ -79,6 +79,7 @@ namespace SolidWorksAddIn.Domain
         public IFeature LoadOptimizedModel(string filePath, ModelDoc2 modelDoc2, int modelIndex)
         {
             var importedBody = _partLoader.LoadFeatureFromStep(modelDoc2.AsIPartDoc(), filePath);
+            if (importedBody == null) return null;
             var newBody = ProcessOptimizedFeature(importedBody, modelDoc2, modelIndex);
             var organizer = GetFeatureOrganizer(modelDoc2);
             // The imported body is shown before it is moved.

@@ -73,9 +73,9 @@ namespace SolidWorksAddIn.Domain
                     color = FeatureColor.RepairedBody;
                     break;
                 case "MeshBodyFeatureFolder":
-                    // Single() throws if the part holds zero or more than one mesh container, so
-                    // only one mesh import may be present at a time.
-                    dAModel = modelDoc.GetFeaturesByTypeName("MeshFeatureContainer").Single();
+                    // The import's mesh container is the last one in the tree; earlier mesh
+                    // imports left theirs before it.
+                    dAModel = modelDoc.GetFeaturesByTypeName("MeshFeatureContainer").Last();
                     break;
             }
             // The name must be set before tracking, because TrackAndMoveToFolder finds the feature
@@ -91,11 +91,16 @@ namespace SolidWorksAddIn.Domain
 
         public IFeature LoadOptimizedModel(string filePath, ModelDoc2 modelDoc2, int modelIndex)
         {
-            // A failed import gives null, which ProcessOptimizationFeature passes through;
-            // handledItem.GetID() below then throws.
+            // A failed import gives null, which ProcessOptimizationFeature passes through and this
+            // method returns.
             IFeature insertedItem = _partLoader.LoadFeatureFromNonStep(modelDoc2.AsIPartDoc(), filePath);
 
             IFeature handledItem = ProcessOptimizationFeature(insertedItem, modelDoc2, modelIndex);
+
+            if (handledItem == null)
+            {
+                return null;
+            }
 
             var featureOrganizer = GetFeatureOrganizer(modelDoc2);
             featureOrganizer.SetBodyVisibility(modelDoc2, handledItem.GetID(), true);
@@ -179,11 +184,11 @@ namespace SolidWorksAddIn.Domain
                 Body2 mainBody = partDoc.GetMainBody(featureOrganizer);
                 var mainBodyBox = new AxisAlignedBoundingBox(mainBody.GetBodyBox() as double[]);
 
-                // The target centre is 1.5 times the main body's largest extent per step along X,
-                // in line with the main body's centre on Y and Z. Example: extent 0.1 gives X =
-                // 0.15 for index 0 and 0.30 for index 1.
+                // The target centre is 1.5 times the main body's largest extent per step along X
+                // from the main body's centre, in line with it on Y and Z. Example: centre X 0 and
+                // extent 0.1 give X = 0.15 for index 0 and 0.30 for index 1.
                 var t = new Point3D(
-                   x: mainBodyBox.MaximumDimension * 1.5 * (index + 1),
+                   x: mainBodyBox.Center.X + mainBodyBox.MaximumDimension * 1.5 * (index + 1),
                    y: mainBodyBox.Center.Y,
                    z: mainBodyBox.Center.Z
                 );

@@ -44,6 +44,10 @@ namespace SolidWorksAddIn.Domain
         /// </summary>
         private string _analysisNotSupportedReason = string.Empty;
         private bool _isDocumentSizeSupported = true;
+        /// <summary>
+        /// The document whose exported file the size flag was taken from.
+        /// </summary>
+        private string _sizeCheckedDocId = string.Empty;
         private const int INVALID_ID = -1;
 
         private readonly SwAddin _addIn;
@@ -98,6 +102,7 @@ namespace SolidWorksAddIn.Domain
         /// </summary>
         private bool CheckDocumentSize(string docPath)
         {
+            _sizeCheckedDocId = CurrentDocId;
             _isDocumentSizeSupported = false;
             if (File.Exists(docPath))
             {
@@ -159,12 +164,14 @@ namespace SolidWorksAddIn.Domain
                 if (!SaveModelToTempFile(currentFilename, doc.Extension, out string tempFilePath, out int errors, out int warnings))
                 {
                     _log.Error(string.Format(ConstantResources.LogMessage_SavingModelError, errors, warnings), LogMessages.SAVING_MODEL_ERR);
+                    vm.IsLoading = false;
                     return new None();
                 }
 
                 // The size check runs on the exported exchange file, not on the native part file.
                 if (!CheckDocumentSize(tempFilePath))
                 {
+                    vm.IsLoading = false;
                     return new None();
                 }
 
@@ -205,8 +212,9 @@ namespace SolidWorksAddIn.Domain
                 File.Delete(tempFilePath);
             }
 
-            object exportOption = _application.Sw.GetExportFileData((int)swExportDataFileType_e.swExportPdfData);
-            
+            // A STEP save takes no export data; its options are the STEP export preferences.
+            object exportOption = null;
+
             errors = 0;
             warnings = 0;
 
@@ -246,9 +254,10 @@ namespace SolidWorksAddIn.Domain
 
             ModelDoc2 doc = _application.Sw.ActiveDoc;
 
-            // IsOptimizing was already set above; this early null return leaves it set.
+            // IsOptimizing was already set above, so this early null return clears it.
             if (doc.GetType() != (int)swDocumentTypes_e.swDocPART)
             {
+                vm.IsOptimizing = false;
                 return null;
             }
 
@@ -298,7 +307,7 @@ namespace SolidWorksAddIn.Domain
 
         private int LoadOptimizedModelFromFile(ModelDoc2 doc, string path, int index)
         {
-            return _modelLoader.LoadOptimizedModel(path, doc, index).GetID();
+            return _modelLoader.LoadOptimizedModel(path, doc, index)?.GetID() ?? INVALID_ID;
         }
 
         /// <summary>
@@ -331,7 +340,7 @@ namespace SolidWorksAddIn.Domain
                 var feasibility = result.AnalysisFeedback.Feasibility;
 
                 feasibility.DesignAdviceModelId = isDocument
-                    ? _modelLoader.LoadDesignAdviceModel(result.RepairedFileLocalPath, doc).GetID()
+                    ? _modelLoader.LoadDesignAdviceModel(result.RepairedFileLocalPath, doc)?.GetID() ?? INVALID_ID
                     : INVALID_ID;
 
                 feasibility.PropertyChanged += OnFeasibilityPropertyChanged;
@@ -344,7 +353,7 @@ namespace SolidWorksAddIn.Domain
             foreach (var filePath in filePaths)
             {
                 var warning = result.AnalysisFeedback.Feasibility.Warnings[filePath.i];
-                warning.ModelId = isDocument ? _modelLoader.LoadIssueModel(filePath.path, doc).GetID() : INVALID_ID;
+                warning.ModelId = isDocument ? _modelLoader.LoadIssueModel(filePath.path, doc)?.GetID() ?? INVALID_ID : INVALID_ID;
                 warning.PropertyChanged += OnWarningPropertyChanged;
             }
         }
@@ -454,6 +463,12 @@ namespace SolidWorksAddIn.Domain
                 }
 
                 ModelDoc2 componentModelDoc = selectedLastLcs.GetModelDoc();
+                // A lightweight or suppressed component has no model to analyse.
+                if (componentModelDoc == null)
+                {
+                    continue;
+                }
+
                 var activateErrors = 0;
                 _application.Sw.ActivateDoc2(componentModelDoc.GetPathName(), true, ref activateErrors);
 
@@ -488,8 +503,8 @@ namespace SolidWorksAddIn.Domain
         }
 
         /// <summary>
-        /// Only single-body parts that passed the last size check are supported; a part with no
-        /// body fails without setting a reason.
+        /// Only single-body parts are supported, and the part the last size check failed for stays
+        /// unsupported; a part with no body fails without setting a reason.
         /// </summary>
         private bool IsDocumentAnalysisSupported()
         {
@@ -508,7 +523,7 @@ namespace SolidWorksAddIn.Domain
                 _analysisNotSupportedReason = Resources.Analysis_MultibodyPartAnalysisNotSupported;
             }
 
-            return _isDocumentSizeSupported && (mainBodyCount == 1);
+            return (_isDocumentSizeSupported || _sizeCheckedDocId != CurrentDocId) && (mainBodyCount == 1);
         }
 
         public void RegisterMainBody(PartDoc partDoc)

@@ -61,11 +61,11 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             // still get a named, filed feature.
             var sanitizedFeatureName = newFeatureName.IsNullOrEmpty() ? feature.Name : newFeatureName;
 
-            // A mesh import yields a folder feature; the single MeshFeatureContainer is renamed
-            // and filed instead, and Single throws if there is none or more than one.
+            // A mesh import yields a folder feature; its MeshFeatureContainer, the last one in the
+            // tree, is renamed and filed instead.
             if (feature.GetTypeName2() == "MeshBodyFeatureFolder")
             {
-                feature = targetDoc.GetFeaturesByTypeName("MeshFeatureContainer").Single();
+                feature = targetDoc.GetFeaturesByTypeName("MeshFeatureContainer").Last();
             }
 
             // The body is looked up by the feature name passed through the injected format, before
@@ -89,6 +89,8 @@ namespace SolidWorksAddIn.Framework.SolidWorks
         public IFeature LoadOptimizedModel(string filePath, ModelDoc2 modelDoc2, int modelIndex)
         {
             var modelData = _partLoader.LoadFeatureFromStep(modelDoc2.AsIPartDoc(), filePath);
+            if (modelData == null) return null;
+
             var optimizeFeature = ProcessOptimizedFeature(modelData, modelDoc2, modelIndex);
             // The suggestion is made visible before it is moved, so the move has a body to select.
             GetFeatureOrganizer(modelDoc2).SetBodyVisibility(modelDoc2, optimizeFeature.GetID(), true);

@@ -69,8 +69,9 @@ namespace SolidWorksAddIn.Framework.SolidWorks
                     featureColor = FeatureColor.RepairedBody;
                     break;
                 case "MeshBodyFeatureFolder":
-                    // Single throws unless the part holds exactly one mesh container.
-                    modelData = modelDoc.GetFeaturesByTypeName("MeshFeatureContainer").Single();
+                    // The import's mesh container is the last one in the tree; earlier imports
+                    // left theirs before it.
+                    modelData = modelDoc.GetFeaturesByTypeName("MeshFeatureContainer").Last();
                     break;
             }
 
@@ -88,6 +89,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             var modelData = _partLoader.LoadFeatureFromNonStep(modelDoc2.AsIPartDoc(), filePath);
 
             var optimizeFeature = ProcessOptimizationFeature(modelData, modelDoc2, modelIndex);
+            if (optimizeFeature == null) return null;
 
             var featureTracker = GetFeatureOrganizer(modelDoc2);
             featureTracker.SetBodyVisibility(modelDoc2, optimizeFeature.GetID(), true);
@@ -160,9 +162,9 @@ namespace SolidWorksAddIn.Framework.SolidWorks
                 var mainBody = part.GetMainBody(featureOrganizer);
                 var aabb = new AxisAlignedBoundingBox((double[])mainBody.GetBodyBox());
 
-                // Unlike the legacy loader, X is measured from the origin, not from the main
-                // body's centre: largest size 4 and index 1 give X 12.
-                var newPosition = new Point3D(aabb.MaximumDimension * 1.5 * (index + 1), aabb.Center.Y, aabb.Center.Z);
+                // X is measured from the main body's centre, so the suggestion sits beside it:
+                // centre X 10, largest size 4 and index 1 give X 22.
+                var newPosition = new Point3D(aabb.Center.X + aabb.MaximumDimension * 1.5 * (index + 1), aabb.Center.Y, aabb.Center.Z);
 
                 // The body is found by the feature's name, so this relies on the body sharing that
                 // name; a missing body returns false.

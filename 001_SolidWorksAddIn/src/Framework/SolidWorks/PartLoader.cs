@@ -87,12 +87,13 @@ namespace SolidWorksAddIn.Framework.SolidWorks
         {
             //Check if the conversion to a solid part file is set.
             bool prefCurrentState = _sldWorks.GetUserPreferenceToggle((int)swUserPreferenceToggle_e.swConvertStepFileToPartFile);
+            bool wasVisible = _sldWorks.Visible;
 
             //Set the conversion for step files to partfiles to true.
             _sldWorks.SetUserPreferenceToggle((int)swUserPreferenceToggle_e.swConvertStepFileToPartFile, true);
 
-            // The finally restores the user's conversion toggle even when loading, saving or
-            // closing throws.
+            // The finally restores the user's conversion toggle and the window's visibility even
+            // when loading, saving or closing throws.
             try
             {
                 var solidpartPath = GetSolidpartOutputPathFor(path);
@@ -133,6 +134,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             {
                 //Reset the state to whatever the user had previously.
                 _sldWorks.SetUserPreferenceToggle((int)swUserPreferenceToggle_e.swConvertStepFileToPartFile, prefCurrentState);
+                _sldWorks.Visible = wasVisible;
             }
         }
 

@@ -119,20 +119,18 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             }
 
             // Matching to the constants in SolidWorks package:
-            // - swDocPART = 1
             // - save as options: silent, copy, avoid rebuild on save = 11
-            const int swDocPART = 1;
             const int saveAsOptions = 11;
 
             int errors = 0;
             int warnings = 0;
-            // The output format follows the ".stp" extension of outputFilePath. The export options
-            // come from GetExportFileData for a part document.
+            // The output format follows the ".stp" extension of outputFilePath. A STEP save takes
+            // no export data; its options are the STEP export preferences.
             var saveStatus = ActiveDoc.Extension.SaveAs2(
                 outputFilePath,
                 (int)swSaveAsVersion_e.swSaveAsCurrentVersion,
                 saveAsOptions,
-                _application.Sw.GetExportFileData(swDocPART),
+                null,
                 "",
                 false,
                 ref errors,

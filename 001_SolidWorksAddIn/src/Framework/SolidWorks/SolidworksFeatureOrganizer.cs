@@ -102,6 +102,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
         public void TrackAndMoveToFeature(ModelDoc2 doc, string featureName, string targetFeature, swMoveLocation_e location)
         {
             var feature = TrackFeature(doc, featureName);
+            if (feature == null) return;
 
             // Reordering is by name, so the feature's current name is passed rather than the
             // requested one.
@@ -118,6 +119,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
         public void TrackAndMoveToSubfolder(ModelDoc2 doc, string featureName, string subfolderName)
         {
             var feature = TrackFeature(doc, featureName);
+            if (feature == null) return;
             // The subfolder must exist before the reorder, which addresses it by its name.
             var foldeder = doc.GetOrCreateSubfolder(this, feature, subfolderName);
 
@@ -132,6 +134,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
         public void TrackAndMoveToFolder(ModelDoc2 doc, string featureName)
         {
             var feature = TrackFeature(doc, featureName);
+            if (feature == null) return;
             // The folder must exist first, because the reorder targets it by the resource folder
             // name rather than by the returned feature.
             doc.GetOrCreateBrivodexFolder(this, feature);
@@ -191,11 +194,11 @@ namespace SolidWorksAddIn.Framework.SolidWorks
                 }
             }
 
-            // The body is looked up under the feature's name, so this step depends on the body
-            // carrying the same name as its feature.
+            // The body is looked up under the feature's name; a body carrying another name, as
+            // an imported one may, is left to the loop above.
             var body = doc.AsPartDoc()
                 .GetBodyByName(feature.Name, swBodyType_e.swAllBodies);
-            body.HideBody(!isVisible);
+            body?.HideBody(!isVisible);
         }
     }
 }

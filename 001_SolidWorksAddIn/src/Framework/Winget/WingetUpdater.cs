@@ -9,7 +9,7 @@ using SolidWorksAddIn.Properties;
 
 namespace SolidWorksAddIn.Framework.Winget
 {
-    public sealed class WingetUpdater : Updater
+    public sealed class WingetUpdater : Updater, IDisposable
     {
         private bool _applyUpdateOnClose;
         private readonly WingetCliWrapper _wingetCliWrapper;
@@ -33,12 +33,15 @@ namespace SolidWorksAddIn.Framework.Winget
             CheckForUpdate().GetAwaiter().GetResult();
         }
 
-        ~WingetUpdater()
+        /// <summary>
+        /// Called when the add-in shuts down. An update runs, and is waited for, only if
+        /// QueueUpdate was called.
+        /// </summary>
+        public void Dispose()
         {
-            // An update runs at finalization only if QueueUpdate was called.
             if (_applyUpdateOnClose)
             {
-                ApplyUpdate();
+                Task.Run(ApplyUpdate).GetAwaiter().GetResult();
             }
         }
 
@@ -98,8 +101,8 @@ namespace SolidWorksAddIn.Framework.Winget
 
         public override bool QueueUpdate()
         {
-            // This only sets the flag, and the upgrade runs from the finalizer. It always returns
-            // true.
+            // This only sets the flag, and the upgrade runs from Dispose at shutdown. It always
+            // returns true.
             _applyUpdateOnClose = true;
             return _applyUpdateOnClose;
         }

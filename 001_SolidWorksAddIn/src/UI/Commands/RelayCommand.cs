@@ -9,7 +9,7 @@ namespace SolidWorksAddIn.UI.Commands
     /// Wraps a delegate so view models can supply command bodies inline; failures are handled by
     /// the base.
     /// </summary>
-    public class RelayCommand : RelayCommandBase
+    public class RelayCommand : CommandBases.RelayCommandBase
     {
         protected readonly Action<object> _execute;
 

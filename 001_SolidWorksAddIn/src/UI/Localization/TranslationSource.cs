@@ -21,10 +21,12 @@ namespace SolidWorksAddIn.UI.Localization
             get => _currentCulture;
             set
             {
-                // Only stores the culture and raises no PropertyChanged.
+                // An empty property name tells the bindings that every value, the indexer's too,
+                // changed, so the texts follow the new culture.
                 if (_currentCulture != value)
                 {
                     _currentCulture = value;
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
                 }
             }
         }

@@ -68,8 +68,10 @@ namespace SolidWorksAddIn.UI.ViewModels
             OnPropertyChanged(nameof(OptimizationTitle));
             OnPropertyChanged(nameof(OptimizationIcon));
             OnPropertyChanged(nameof(OptimizationSubTitle));
+            OnPropertyChanged(nameof(OptimizationSubTitleColor));
             OnPropertyChanged(nameof(OptimizationExplanation));
             UpdateSuggestions();
+            OnPropertyChanged(nameof(HasError));
             OnPropertyChanged(nameof(IsOptimizableResultAvailable));
             OnPropertyChanged(nameof(ShowOptimizationButton));
             OnPropertyChanged(nameof(IsOptimizing));
