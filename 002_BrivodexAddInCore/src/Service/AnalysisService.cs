@@ -133,7 +133,7 @@ namespace Brivodex.AddIn.Core.Service
                             _errorContext.LastAnalysisId = timeout.AnalysisDto.Id;
                             // A polling timeout counts as Success so the caller does not retry;
                             // the analysis itself is marked Error with a not-analyzable message.
-                            OnTimeout(global::Brivodex.AddIn.Core.Properties.Resources.Analysis_PartNotAnalyzable, analysis);
+                            OnTimeout(Properties.Resources.Analysis_PartNotAnalyzable, analysis);
                             return new Success();
                         },
                         validationFailed =>
@@ -149,8 +149,8 @@ namespace Brivodex.AddIn.Core.Service
             catch (Exception ex)
             {
                 analysis.AnalysisState = AnalysisState.Error;
-                analysis.ErrorMessage = global::Brivodex.AddIn.Core.Properties.Resources.Analysis_PartNotAnalyzable;
-                _logger.LogError(string.Format(global::Brivodex.AddIn.Core.Properties.ConstantResources.LogMessage_SendingFileToAnalysisError, "\r\n" + ex.GetAllExceptionMessages()), MessageId.SendingModelToAnalysis);
+                analysis.ErrorMessage = Properties.Resources.Analysis_PartNotAnalyzable;
+                _logger.LogError(string.Format(Properties.ConstantResources.LogMessage_SendingFileToAnalysisError, "\r\n" + ex.GetAllExceptionMessages()), MessageId.SendingModelToAnalysis);
                 _errorTracker.Track(ex);
                 return new Error();
             }
@@ -277,9 +277,9 @@ namespace Brivodex.AddIn.Core.Service
             var analysis = GetOrCreateAnalysis(originalDocId);
             for (int attempt = 0; attempt < MAX_RETRIES; attempt++)
             {
-                var analyzeFileResult = await OptimizePart(analysis);
+                var optimizePartResult = await OptimizePart(analysis);
 
-                switch (analyzeFileResult.Value)
+                switch (optimizePartResult.Value)
                 {
                     case Success:
                         return analysis;

@@ -10,14 +10,12 @@ namespace Brivodex.AddIn.Core.Framework.Extensions
         /// </summary>
         internal static bool IsUnauthorizedStatusCode(this HttpResponseMessage response)
         {
-            var isUnauthorized = response.IsStatusCode(HttpStatusCode.Unauthorized);
-            return isUnauthorized;
+            return response.IsStatusCode(HttpStatusCode.Unauthorized);
         }
 
         internal static bool IsStatusCode(this HttpResponseMessage response, HttpStatusCode statusCode)
         {
-            var isStatusCode = response.StatusCode == statusCode;
-            return isStatusCode;
+            return response.StatusCode == statusCode;
         }
     }
 }

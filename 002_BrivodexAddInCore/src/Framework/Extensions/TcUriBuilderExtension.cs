@@ -12,14 +12,14 @@ namespace Brivodex.AddIn.Core.Framework.Extensions
         {
             var trim = new[] { '/', '?' };
 
-            var s = uri.Path.TrimEnd(trim);
-            uri.Path = s;
+            var trimmedPath = uri.Path.TrimEnd(trim);
+            uri.Path = trimmedPath;
             
             if (string.IsNullOrWhiteSpace(value))
                 return uri;
 
             value = value.Trim(trim);
-            uri.Path = s + "/" + value;
+            uri.Path = trimmedPath + "/" + value;
             return uri;
         }
 

@@ -22,7 +22,7 @@ namespace Brivodex.AddIn.Core.Framework.Logging
                 _logLevel = logLevel;
                 
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 _logDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }

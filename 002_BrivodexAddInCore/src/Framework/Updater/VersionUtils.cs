@@ -8,7 +8,7 @@ namespace Brivodex.AddIn.Core.Framework.Updater
     {
         public const string PACKAGE_ID = "Brivodex.BrivodexSOLIDWORKSPlugin";
 
-        /// <summary>Checks if version1 is newer than version2</summary>
+        /// <summary>Checks if newVersion is newer than currentVersion</summary>
         public bool HasNewerVersion(SemVersion newVersion, SemVersion currentVersion)
         {
             return newVersion.ComparePrecedenceTo(currentVersion) > 0;

@@ -4,8 +4,8 @@ namespace Brivodex.AddIn.Core.Model.Analysis
 {
     public class AnalysisData
     {
-        public string Title { get; set; } = Brivodex.AddIn.Core.Properties.Resources.AnalysisData_Title;
-        public string Description { get; set; } = Brivodex.AddIn.Core.Properties.Resources.AnalysisData_Description;
+        public string Title { get; set; } = Properties.Resources.AnalysisData_Title;
+        public string Description { get; set; } = Properties.Resources.AnalysisData_Description;
         public List<AnalysisDataValue> Values { get; set; } = new List<AnalysisDataValue>();
     }
 

@@ -63,7 +63,7 @@ namespace Brivodex.AddIn.Core.Model.Analysis
         /// Uses ResourceManager.GetString directly, so an unknown aspect name yields null text
         /// rather than the key.
         /// </summary>
-        public static void AddAspects(this Analysis analysis, System.Collections.Generic.List<IssueDto> resultIssues)
+        public static void AddAspects(this Analysis analysis, List<IssueDto> resultIssues)
         {
             foreach (var issue in resultIssues)
             {

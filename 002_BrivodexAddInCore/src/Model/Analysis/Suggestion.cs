@@ -11,7 +11,7 @@ namespace Brivodex.AddIn.Core.Model.Analysis
         /// <summary>
         /// Only -1 counts as no model; ModelId defaults to 0, so this is true until -1 is set.
         /// </summary>
-        public bool HasWarningModel => !(ModelId == -1);
+        public bool HasWarningModel => ModelId != -1;
         private bool _isVisible = true;
         public int ModelId { get; set; }
         /// <summary>

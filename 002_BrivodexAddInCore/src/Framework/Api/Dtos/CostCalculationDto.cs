@@ -15,25 +15,15 @@ namespace Brivodex.AddIn.Core.Framework.Api.Dtos
         /// Empty defaults keep ToCostCalculation from hitting null when the service omits a cost
         /// section.
         /// </summary>
-        public MaterialCostsDto Material { get; set; } = new()
-        {
-        };
+        public MaterialCostsDto Material { get; set; } = new();
 
-        public CostsDto Scrap { get; set; } = new()
-        {
-        };
+        public CostsDto Scrap { get; set; } = new();
 
-        public CuttingCostsDto Cutting { get; set; } = new()
-        {
-        };
+        public CuttingCostsDto Cutting { get; set; } = new();
 
-        public CostsDto Bending { get; set; } = new()
-        {
-        };
+        public CostsDto Bending { get; set; } = new();
 
-        public WeldingCostsDto Welding { get; set; } = new()
-        {
-        };
+        public WeldingCostsDto Welding { get; set; } = new();
 
         public CostCalculation ToCostCalculation() => Status switch
         {
