@@ -43,7 +43,7 @@ namespace SolidWorksAddIn
 
                 var versionUtils = new VersionUtils();
                 var errorContext = new ErrorContext { SolidWorksVersion = Application.Sw.RevisionNumber() };
-                _sentryTracker = string.IsNullOrEmpty(_appSettings.Sentry.Dsn)
+                _errorTracker = string.IsNullOrEmpty(_appSettings.Sentry.Dsn)
                     ? new LoggingTracker(_loggerFactory.CreateLogger<LoggingTracker>())
                     : new SentryTracker(_appSettings.Sentry.Dsn, _appSettings.Sentry.SentryDebugModeEnabled,
                         versionUtils.GetCurrentVersion(), _appSettings.Environment, errorContext);
@@ -51,7 +51,7 @@ namespace SolidWorksAddIn
 
                 var httpService = new HttpService();
                 var unauthorizedHttpService = new HttpService();
-                var jsonConverter = new JsonConverter(new JsonSerializerOptionsProvider().SnakeCase(), _sentryTracker);
+                var jsonConverter = new JsonConverter(new JsonSerializerOptionsProvider().SnakeCase(), _errorTracker);
                 var authService = new AwsCognitoAuthService(httpService, jsonConverter, _appSettings, _loggerFactory.CreateLogger<AwsCognitoAuthService>());
                 // Credentials are kept in the Windows credential store; elsewhere only for the session.
                 ICredentialsRepository credentialsRepository = RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
@@ -62,7 +62,7 @@ namespace SolidWorksAddIn
                 _loginService.PropertyChanged += OnLoginServicePropertyChanged;
 
                 var analysisApi = new AnalysisApi(httpService, _appSettings, jsonConverter);
-                AnalysisService = new AnalysisService(httpService, errorContext, _sentryTracker, unauthorizedHttpService, _loginService,
+                AnalysisService = new AnalysisService(httpService, errorContext, _errorTracker, unauthorizedHttpService, _loginService,
                     analysisApi, _loggerFactory.CreateLogger<AnalysisService>(), new FileReader());
                 var analysisProfileApi = new AnalysisProfileApi(httpService, _appSettings, jsonConverter);
 
@@ -77,11 +77,11 @@ namespace SolidWorksAddIn
                 _analysisController = new AnalysisController(_contextManager, _loginService, AnalysisService, _swService, Application.Sw,
                     _loggerFactory.CreateLogger<AnalysisController>(), modelLoader, _constantResourceService, materialService,
                     authenticationEvent, analysisProfileApi);
-                _partAnalyzer = new OptimizationController(modelLoader, _contextManager, _swService, AnalysisService, _loginService, new ModelDocUtils());
+                _optimizationController = new OptimizationController(modelLoader, _contextManager, _swService, AnalysisService, _loginService, new ModelDocUtils());
 
                 var updaterLogger = _loggerFactory.CreateLogger<WingetUpdater>();
                 _updater = new WingetUpdater(new WingetCliWrapper(updaterLogger), new WingetVersionParser(versionUtils),
-                    new UpdateInfoFactory(updaterLogger, versionUtils), updaterLogger, _sentryTracker);
+                    new UpdateInfoFactory(updaterLogger, versionUtils), updaterLogger, _errorTracker);
                 _analysisViewModelFactory = new AnalysisViewModelFactory(_analysisController);
 
                 var commandGroup = CommandManager.AddCommandGroup<Commands>();

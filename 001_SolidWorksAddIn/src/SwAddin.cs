@@ -43,9 +43,9 @@ namespace SolidWorksAddIn
     public partial class SwAddin : SwAddInEx
     {
         private ContextManager _contextManager;
-        private OptimizationController _partAnalyzer;
+        private OptimizationController _optimizationController;
         private IAppSettings _appSettings;
-        private IErrorTracker _sentryTracker;
+        private IErrorTracker _errorTracker;
 
         private Updater _updater;
         private ILogger _logger;
@@ -149,7 +149,7 @@ namespace SolidWorksAddIn
                 _appSettings = new FallbackAppSettings();
             }
 
-            _sentryTracker?.Track(exception);
+            _errorTracker?.Track(exception);
 
             var errorMessage = $"Critical Error during Plugin Startup:\n{exception.Message.WithStackTrace()}";
             if (_logger == null)
@@ -292,7 +292,7 @@ namespace SolidWorksAddIn
         private void ShowUpdatePopup()
         {
             var popup = CreatePopupWindow(new UpdateWindow());
-            popup.Control.DataContext = new UpdateViewModel(_updater, AnalysisService, _sentryTracker, _loggerFactory.CreateLogger<UpdateViewModel>(), _constantResourceService);
+            popup.Control.DataContext = new UpdateViewModel(_updater, AnalysisService, _errorTracker, _loggerFactory.CreateLogger<UpdateViewModel>(), _constantResourceService);
             popup.ShowDialog();
         }
 
@@ -333,9 +333,9 @@ namespace SolidWorksAddIn
             }
 
             IAnalysisViewModel analysisViewModel = context.GetAnalysisViewModel();
-            var viewModel = context.GetLoginViewModel();
-            viewModel.Message = _loginService.ErrorMessage;
-            viewModel.OnLoginStateChanged();
+            var loginViewModel = context.GetLoginViewModel();
+            loginViewModel.Message = _loginService.ErrorMessage;
+            loginViewModel.OnLoginStateChanged();
 
             analysisViewModel.OnAnalysisStateChanged();
         }
@@ -380,8 +380,8 @@ namespace SolidWorksAddIn
                 case ContextMenuCommands.ComponentAnalysis:
                     // The cast assumes a document is active. The pattern match below returns
                     // silently when no SelectionMgr is available.
-                    var ss = ((ModelDoc2)Application.Sw.ActiveDoc).SelectionManager;
-                    if (!(ss is SelectionMgr selectionManager))
+                    var selection = ((ModelDoc2)Application.Sw.ActiveDoc).SelectionManager;
+                    if (!(selection is SelectionMgr selectionManager))
                     {
                         return;
                     }
@@ -464,7 +464,7 @@ namespace SolidWorksAddIn
 
                 case Commands.About:
                     var popup = CreatePopupWindow(new AboutWindow());
-                    popup.Control.DataContext = new AboutViewModel(AnalysisService, _sentryTracker, _updater, _loggerFactory.CreateLogger<AboutViewModel>(), _constantResourceService);
+                    popup.Control.DataContext = new AboutViewModel(AnalysisService, _errorTracker, _updater, _loggerFactory.CreateLogger<AboutViewModel>(), _constantResourceService);
                     popup.ShowDialog();
                     break;
 
@@ -486,12 +486,12 @@ namespace SolidWorksAddIn
             }
 
             var costCalculationViewModel = new CostCalculationViewModel(_loggerFactory.CreateLogger<CostCalculationViewModel>());
-            var optimizeCommand = new OptimizeCommand(_partAnalyzer, _sentryTracker, _loggerFactory.CreateLogger<OptimizeCommand>());
+            var optimizeCommand = new OptimizeCommand(_optimizationController, _errorTracker, _loggerFactory.CreateLogger<OptimizeCommand>());
             var dynamicService = new DynamicResourceService();
             var optimizationOptionsViewModel = new OptimizationViewModel(optimizeCommand, _loginService, dynamicService, _constantResourceService);
-            var analyzePartCommand = new AnalyzePartCommand(_analysisController, _sentryTracker, _loggerFactory.CreateLogger<AnalyzePartCommand>());
-            var exportCommand = new ExportCommand(_sentryTracker, _loggerFactory.CreateLogger<ExportCommand>(), new PromptingFileSaver(), _contextManager);
-            var discardResultsCommand = new DiscardResultsCommand(_sentryTracker, _loggerFactory.CreateLogger<DiscardResultsCommand>(),  _contextManager, AnalysisService, _swService);
+            var analyzePartCommand = new AnalyzePartCommand(_analysisController, _errorTracker, _loggerFactory.CreateLogger<AnalyzePartCommand>());
+            var exportCommand = new ExportCommand(_errorTracker, _loggerFactory.CreateLogger<ExportCommand>(), new PromptingFileSaver(), _contextManager);
+            var discardResultsCommand = new DiscardResultsCommand(_errorTracker, _loggerFactory.CreateLogger<DiscardResultsCommand>(),  _contextManager, AnalysisService, _swService);
             var partInputFormViewModel =
                 new PartInputFormViewModel(analyzePartCommand, exportCommand, discardResultsCommand);
 
@@ -506,7 +506,7 @@ namespace SolidWorksAddIn
             {
                 LoginPage = new SolidWorksAddIn.UI.Pages.LoginPage
                 {
-                    LoginViewModel = new SolidWorksAddIn.UI.ViewModels.LoginViewModel(_sentryTracker, _loggerFactory.CreateLogger<SolidWorksAddIn.UI.Pages.LoginPage>(), _loginService, _constantResourceService),
+                    LoginViewModel = new SolidWorksAddIn.UI.ViewModels.LoginViewModel(_errorTracker, _loggerFactory.CreateLogger<SolidWorksAddIn.UI.Pages.LoginPage>(), _loginService, _constantResourceService),
                 },
                 AnalysisPage = new SolidWorksAddIn.UI.Pages.AnalysisPage
                 {
@@ -516,7 +516,7 @@ namespace SolidWorksAddIn
 
             // The login button is enabled only while a document is open, matching the
             // BrivodexAnalysis command state.
-            pageModel.LoginPage.LoginViewModel.LoginButtonClick = new RelayCommand(LoginAction, _sentryTracker,
+            pageModel.LoginPage.LoginViewModel.LoginButtonClick = new RelayCommand(LoginAction, _errorTracker,
                 _loggerFactory.CreateLogger<LoginViewModel>(),
                 _ => IsLoginEnabled,
                 "LoginCommand");

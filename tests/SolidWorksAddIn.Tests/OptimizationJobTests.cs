@@ -11,7 +11,7 @@ public class OptimizationJobTests : IDisposable
 {
     private readonly StartedAddIn _host = new();
 
-    private OptimizationController Optimization => _host.Field<OptimizationController>("_partAnalyzer");
+    private OptimizationController Optimization => _host.Field<OptimizationController>("_optimizationController");
 
     public void Dispose() => _host.Dispose();
 

@@ -40,8 +40,8 @@ namespace SolidWorksAddIn.Domain
         public IFeature LoadDesignAdviceModel(string filePath, ModelDoc2 modelDoc)
         {
             var partDoc = modelDoc.AsIPartDoc();
-            var irepairedFeature = _partLoader.LoadFeatureFromStep(partDoc, filePath);
-            return ProcessAnalysisFeature(irepairedFeature, modelDoc, FeatureColor.RepairedBody, Path.GetFileNameWithoutExtension(filePath));
+            var repairedFeature = _partLoader.LoadFeatureFromStep(partDoc, filePath);
+            return ProcessAnalysisFeature(repairedFeature, modelDoc, FeatureColor.RepairedBody, Path.GetFileNameWithoutExtension(filePath));
         }
         public IFeature LoadIssueModel(string filePath, ModelDoc2 modelDoc)
         {
@@ -126,20 +126,19 @@ namespace SolidWorksAddIn.Domain
             var organizer = GetFeatureOrganizer(doc);
             try
             {
-                var repairedBodyBoundingBox = new AxisAlignedBoundingBox(partDoc.GetMainBody(organizer).GetBodyBox() as double[]);
-                // Despite the name, this is the center X of the main body, not its maximum.
-                var repairedBodyMaxX = repairedBodyBoundingBox.Center.X;
+                var mainBodyBoundingBox = new AxisAlignedBoundingBox(partDoc.GetMainBody(organizer).GetBodyBox() as double[]);
+                var mainBodyCenterX = mainBodyBoundingBox.Center.X;
                 // Spacing grows with the index: for a largest dimension of 10, suggestion 0 is
                 // centered 15 away and suggestion 1 is centered 30 away along X.
-                double horizontalSpacing = repairedBodyBoundingBox.MaximumDimension * 1.5 * (index + 1);
-                var repairedBodyMaxXWithSpacing = new Point3D(repairedBodyMaxX + horizontalSpacing, repairedBodyBoundingBox.Center.Y, repairedBodyBoundingBox.Center.Z);
+                double horizontalSpacing = mainBodyBoundingBox.MaximumDimension * 1.5 * (index + 1);
+                var targetPosition = new Point3D(mainBodyCenterX + horizontalSpacing, mainBodyBoundingBox.Center.Y, mainBodyBoundingBox.Center.Z);
 
                 var optimizedBodyBoundingBox = new AxisAlignedBoundingBox(optimizedFeatureBody.GetBodyBox() as double[]);
                 var optimizedBodyCenter = optimizedBodyBoundingBox.Center;
 
                 // The translation brings the suggestion's bounding-box center onto the target
                 // point, so Y and Z line up with the main body's center.
-                var vectorToTarget = repairedBodyMaxXWithSpacing.AsVector() - optimizedBodyCenter.AsVector();
+                var vectorToTarget = targetPosition.AsVector() - optimizedBodyCenter.AsVector();
 
                 var data = ((SelectionMgr)doc.SelectionManager).CreateSelectData();
                 data.Mark = useSelectFace;

@@ -187,7 +187,7 @@ namespace SolidWorksAddIn.Domain
                 // The target centre is 1.5 times the main body's largest extent per step along X
                 // from the main body's centre, in line with it on Y and Z. Example: centre X 0 and
                 // extent 0.1 give X = 0.15 for index 0 and 0.30 for index 1.
-                var t = new Point3D(
+                var targetPosition = new Point3D(
                    x: mainBodyBox.Center.X + mainBodyBox.MaximumDimension * 1.5 * (index + 1),
                    y: mainBodyBox.Center.Y,
                    z: mainBodyBox.Center.Z
@@ -201,7 +201,7 @@ namespace SolidWorksAddIn.Domain
                 }
                 var bodyBox = new AxisAlignedBoundingBox(bodyToMove.GetBodyBox() as double[]);
                 // The translation moves the body's bounding-box centre onto the target point.
-                Vector3D deltaVector = t.AsVector() - bodyBox.Center.AsVector();
+                Vector3D deltaVector = targetPosition.AsVector() - bodyBox.Center.AsVector();
                 MathVector mv = (MathVector)_mathUtils.CreateVector(deltaVector.ToArray());
                 MathTransform mt = _mathUtils.CreateTranslationTransform(mv, 1);
                 return bodyToMove.ApplyTransform(mt);

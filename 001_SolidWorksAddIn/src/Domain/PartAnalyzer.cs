@@ -457,12 +457,12 @@ namespace SolidWorksAddIn.Domain
             {
                 dynamic selectedComp = selectionManager.GetSelectedObjectsComponent4(i, 0);
 
-                if (!(selectedComp is Component2 selectedLastLcs))
+                if (!(selectedComp is Component2 selectedComponent))
                 {
                     continue;
                 }
 
-                ModelDoc2 componentModelDoc = selectedLastLcs.GetModelDoc();
+                ModelDoc2 componentModelDoc = selectedComponent.GetModelDoc();
                 // A lightweight or suppressed component has no model to analyse.
                 if (componentModelDoc == null)
                 {
