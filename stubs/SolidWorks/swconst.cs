@@ -63,4 +63,15 @@ namespace SolidWorks.Interop.swconst
     {
         swInsertPartImportSolids = 1
     }
+
+    public enum swFeatureSuppressionAction_e
+    {
+        swSuppressFeature = 0,
+        swUnSuppressFeature = 1
+    }
+
+    public enum swRebuildOnActivation_e
+    {
+        swDontRebuildActiveDoc = 1
+    }
 }

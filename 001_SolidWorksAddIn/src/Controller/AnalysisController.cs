@@ -214,7 +214,7 @@ namespace SolidWorksAddIn.Controller
         {
             var errors = 0;
 
-            _sldWorks.ActivateDoc3(result.OriginalDocId, true, 1, ref errors);
+            _sldWorks.ActivateDoc3(result.OriginalDocId, true, (int)swRebuildOnActivation_e.swDontRebuildActiveDoc, ref errors);
             if (errors != 0)
             {
                 _logger.LogError(string.Format(ConstantResources.LogMessage_DocumentActivationFailed, result.OriginalDocId, errors), MessageId.AnalysisError);

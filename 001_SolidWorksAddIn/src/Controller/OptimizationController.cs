@@ -63,11 +63,6 @@ namespace SolidWorksAddIn.Controller
                 return;
             }
 
-            if (!_modelDocUtils.IsSinglePart(_swService.ActiveDoc))
-            {
-                return;
-            }
-
             var analysis = ActiveAnalysis;
             // Suggestion file i pairs with suggestion i by index.
             var tempfiles = analysis.SuggestionFilesLocalPaths.Select((path, i) => new IndexedFilePath() { Index = i, Path = path }).ToList();

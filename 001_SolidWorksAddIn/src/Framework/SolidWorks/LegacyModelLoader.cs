@@ -173,14 +173,13 @@ namespace SolidWorksAddIn.Framework.SolidWorks
                 // target point.
                 var diff = newPosition.AsVector() - optimizedAABB.Center.AsVector();
 
-                var doc2 = (ModelDoc2)doc;
-                var select = (SelectData)((SelectionMgr)doc2.SelectionManager).CreateSelectData();
+                var select = (SelectData)((SelectionMgr)doc.SelectionManager).CreateSelectData();
                 // Mark 1 marks the selected body as the one the move-copy feature acts on.
                 select.Mark = 1;
                 optimizedFeatureBody.Select2(true, select);
                 // Only a translation is passed; the rotation values are zero and false means the
                 // body is moved, not copied.
-                doc2.FeatureManager.InsertMoveCopyBody2(diff.X, diff.Y, diff.Z, 0,
+                doc.FeatureManager.InsertMoveCopyBody2(diff.X, diff.Y, diff.Z, 0,
                     0, 0, 0, 0, 0, 0, false, 1);
                 return true;
             }

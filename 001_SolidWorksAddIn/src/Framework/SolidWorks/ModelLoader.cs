@@ -104,8 +104,8 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             var newFeature = modelDoc2.GetFeatureById(optimizeFeature.GetID());
             // Suppressing and then unsuppressing forces a rebuild so the transformed body shows in
             // its new place.
-            newFeature.SetSuppression(0);
-            newFeature.SetSuppression(1);
+            newFeature.SetSuppression((int)swFeatureSuppressionAction_e.swSuppressFeature);
+            newFeature.SetSuppression((int)swFeatureSuppressionAction_e.swUnSuppressFeature);
 
             return optimizeFeature;
         }

@@ -121,9 +121,9 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             var feature = TrackFeature(doc, featureName);
             if (feature == null) return;
             // The subfolder must exist before the reorder, which addresses it by its name.
-            var foldeder = doc.GetOrCreateSubfolder(this, feature, subfolderName);
+            var subfolder = doc.GetOrCreateSubfolder(this, feature, subfolderName);
 
-            doc.Extension.ReorderFeature(feature.Name, foldeder.Name, (int)swMoveLocation_e.swMoveFirstInside);
+            doc.Extension.ReorderFeature(feature.Name, subfolder.Name, (int)swMoveLocation_e.swMoveFirstInside);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace SolidWorksAddIn.Framework.SolidWorks
             // name rather than by the returned feature.
             doc.GetOrCreateBrivodexFolder(this, feature);
             doc.Extension.ReorderFeature(feature.Name,
-                SolidWorksAddIn.Properties.Resources.Analysis_SwBrivodexFolderName,
+                Resources.Analysis_SwBrivodexFolderName,
                 (int)swMoveLocation_e.swMoveFirstInside);
         }
 

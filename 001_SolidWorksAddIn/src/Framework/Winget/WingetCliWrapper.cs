@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Brivodex.AddIn.Core.Framework.Updater;
 using Medallion.Shell;
 using Microsoft.Extensions.Logging;
 using Microsoft.IdentityModel.Tokens;
@@ -18,8 +19,8 @@ namespace SolidWorksAddIn.Framework.Winget
         /// The defaults target the Brivodex.BrivodexSOLIDWORKSPlugin package id. The timeout is in
         /// milliseconds and is passed only to the list call.
         /// </summary>
-        public WingetCliWrapper(ILogger logger, string wingetExe = "winget.exe", string listArgs = "list --accept-source-agreements Brivodex.BrivodexSOLIDWORKSPlugin",
-            string upgradeArgs = "upgrade --accept-source-agreements --accept-package-agreements --id Brivodex.BrivodexSOLIDWORKSPlugin", int timeout = 8000)
+        public WingetCliWrapper(ILogger logger, string wingetExe = "winget.exe", string listArgs = "list --accept-source-agreements " + VersionUtils.PACKAGE_ID,
+            string upgradeArgs = "upgrade --accept-source-agreements --accept-package-agreements --id " + VersionUtils.PACKAGE_ID, int timeout = 8000)
         {
             _logger = logger;
             _wingetExe = wingetExe;

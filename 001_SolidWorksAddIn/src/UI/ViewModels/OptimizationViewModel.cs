@@ -130,7 +130,7 @@ namespace SolidWorksAddIn.UI.ViewModels
         /// <summary>
         /// Greyed text for users without the optimization permission, black otherwise.
         /// </summary>
-        public string OptimizationSubTitleColor => DisplayObfuscatedOptimization ? "#B1AA9C" : "Black";
+        public string OptimizationSubTitleColor => DisplayObfuscatedOptimization ? _dynamicResourceService.SubtleGray : "Black";
 
         public string OptimizationExplanation
         {
